@@ -3,6 +3,7 @@ using DorsaTia.Model;
 using DorsaTia.Util;
 using DorsaTia.View;
 using System;
+using System.Threading.Tasks;
 
 using Xamarin.Forms;
 
@@ -26,6 +27,8 @@ namespace DorsaTia
 			AppVersion = Version.Plugin.CrossVersion.Current.Version;
 			Current = this;
 			DataContext = new Service.DataAccess.VelremexContext();
+			// The tables exist before any page reads them; Task.Run keeps the wait off the UI thread's context.
+			Task.Run(() => DataContext.CreateContextTables()).Wait();
 
 			var isLoggedIn = App.Current.Properties.ContainsKey("IsLoggedIn") ? (bool)Current.Properties["IsLoggedIn"] : false;
 			if (isLoggedIn)

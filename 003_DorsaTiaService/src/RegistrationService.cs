@@ -15,6 +15,7 @@ namespace DorsaTia.Service
     public class RegistrationService : ServiceBase
     {
         private const string GETALL_URI = "https://mobile.registrations.example/geteventregistrations.php";
+        private RestCommunicationService restService;
         public RegistrationService(DataAccessContext dbContext, string appVersion, string authorizationToken) : base(dbContext, appVersion, authorizationToken)
         { }
 
@@ -87,7 +88,7 @@ namespace DorsaTia.Service
         /// Uses the same endpoint as the page download, narrowed by registration_id instead of
         /// page.
         /// </summary>
-        public async Task<bool> RefreshSingleRegistrationLocalTable(int eventId, string token, int registrationId, DateTime? lastSync)
+        public async Task<bool> RefreshSingleRegistrationLocalTable(int eventId, string token, int registrationId, DateTime? lastSync = null)
         {
             try
             {

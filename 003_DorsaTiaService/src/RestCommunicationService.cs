@@ -103,12 +103,15 @@ namespace DorsaTia.Service
         }
 
         /// <summary>
-        /// The timeout argument is accepted but never applied to the client or request.
+        /// A timeout, when given, limits the whole request; otherwise the client's default applies.
         /// </summary>
         public async Task<ContractResult<T>> Post<T>(List<Parameter> parameters, Dictionary<string, string> header = null, TimeSpan timeout = default(TimeSpan))
         {
             using (var restClient = new RestClient(_endpoint))
             {
+                if (timeout != default(TimeSpan))
+                    restClient.Timeout = timeout;
+
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("cache-control", "no-cache");
 

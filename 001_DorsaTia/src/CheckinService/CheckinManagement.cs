@@ -100,8 +100,9 @@ namespace DorsaTia.CheckinService
 				if (!App.Current.AppConfiguration.WorkOffline)
 				{
 					// The local copy of this registration is refreshed before checking activities,
-					// so the checks below see server state when not working offline.
-					await registrationService.RefreshSingleRegistrationLocalTable(eventModel.id, eventModel.token, participant.id);
+					// and the checks below read its refreshed activities, so they see server state.
+					if (await registrationService.RefreshSingleRegistrationLocalTable(eventModel.id, eventModel.token, participant.id))
+						participant.activities = (await new Repository<EventRegistrationModel>((DataAccessContext)App.Current.DataContext).FindWithChildren(participant.id)).activities;
 				}
 
 				// With no selected activity the participant's main activity is used; a participant

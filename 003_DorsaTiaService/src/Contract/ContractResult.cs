@@ -1,3 +1,6 @@
+using Newtonsoft.Json;
+using RestSharp.Portable;
+
 namespace DorsaTia.Service.Contract
 {
     /// <summary>
@@ -9,6 +12,31 @@ namespace DorsaTia.Service.Contract
         public ContractResult()
         {
 
+        }
+
+        /// <summary>
+        /// On a success status Result is the body read as T; otherwise Error is the body read as an
+        /// ErrorResult or, where the body is not one, the status code with the body or reason phrase.
+        /// </summary>
+        public ContractResult(RestResponse response)
+        {
+            var body = response.ReadString();
+            if (response.IsSuccess)
+            {
+                Result = JsonConvert.DeserializeObject<T>(body);
+                return;
+            }
+            try
+            {
+                Error = JsonConvert.DeserializeObject<ErrorResult>(body);
+            }
+            catch (JsonException)
+            {
+            }
+            if (Error == null || Error.message == null)
+            {
+                Error = new ErrorResult { code = (int)response.StatusCode, message = string.IsNullOrEmpty(body) ? response.StatusDescription : body };
+            }
         }
 
         public T Result { get; set; }

@@ -15,7 +15,7 @@ namespace DorsaTia.ViewModel.CustomControl
         /// <summary>
         /// backgroundcolor for the custom message control
         /// </summary>
-        protected Color BackgroundColor
+        public Color BackgroundColor
         {
             get
             {
@@ -40,7 +40,7 @@ namespace DorsaTia.ViewModel.CustomControl
         /// <summary>
         /// Gets the textcolor for the custommessage
         /// </summary>
-        protected Color TextColor
+        public Color TextColor
         {
             get
             {
@@ -64,7 +64,7 @@ namespace DorsaTia.ViewModel.CustomControl
         /// <summary>
         /// Gets the image for the custommessage
         /// </summary>
-        protected ImageSource MessageImage
+        public ImageSource MessageImage
         {
             get
             {
