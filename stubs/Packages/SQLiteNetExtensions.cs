@@ -86,21 +86,25 @@ namespace SQLiteNetExtensionsAsync.Extensions
         }
     }
 
+    /// <summary>
+    /// Each call's writes run at once, in one transaction under the connection's lock, so that any
+    /// read queued after the call sees them.
+    /// </summary>
     public static class WriteOperations
     {
         public static Task InsertWithChildrenAsync(this SQLiteAsyncConnection connection, object element, bool recursive = false)
         {
-            return connection.RunInTransactionAsync(c => Relations.Write(c, element, c.Insert));
+            return Run(connection, c => Relations.Write(c, element, c.Insert));
         }
 
         public static Task InsertOrReplaceWithChildrenAsync(this SQLiteAsyncConnection connection, object element, bool recursive = false)
         {
-            return connection.RunInTransactionAsync(c => Relations.Write(c, element, c.InsertOrReplace));
+            return Run(connection, c => Relations.Write(c, element, c.InsertOrReplace));
         }
 
         public static Task InsertOrReplaceAllWithChildrenAsync(this SQLiteAsyncConnection connection, IEnumerable elements, bool recursive = false)
         {
-            return connection.RunInTransactionAsync(c =>
+            return Run(connection, c =>
             {
                 foreach (var element in elements)
                 {
@@ -111,7 +115,17 @@ namespace SQLiteNetExtensionsAsync.Extensions
 
         public static Task UpdateWithChildrenAsync(this SQLiteAsyncConnection connection, object element)
         {
-            return connection.RunInTransactionAsync(c => Relations.Write(c, element, c.Update));
+            return Run(connection, c => Relations.Write(c, element, c.Update));
+        }
+
+        static Task Run(SQLiteAsyncConnection connection, Action<SQLiteConnection> write)
+        {
+            var c = connection.GetConnection();
+            using (c.Lock())
+            {
+                c.RunInTransaction(() => write(c));
+            }
+            return Task.CompletedTask;
         }
     }
 
