@@ -26,6 +26,11 @@ namespace DorsaTia.Tests
         protected static readonly StringBuilder ServerLog = new StringBuilder();
         protected readonly StringWriter Output = new StringWriter();
 
+        static Harness()
+        {
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => StopServer();
+        }
+
         protected Harness()
         {
             StartServer();
@@ -70,7 +75,6 @@ namespace DorsaTia.Tests
             _server = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {BackendUrl}") { RedirectStandardOutput = true });
             _server.OutputDataReceived += (sender, e) => { lock (ServerLog) { ServerLog.AppendLine(e.Data); } };
             _server.BeginOutputReadLine();
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => StopServer();
             WaitFor(() =>
             {
                 try
@@ -104,21 +108,24 @@ namespace DorsaTia.Tests
             return app;
         }
 
-        protected static void Type(Page page, string name, string text)
+        /// <summary>
+        /// Fills the login page that the app shows and presses Entrar.
+        /// </summary>
+        protected static void EnterLogin(App app, string user, string password)
         {
-            page.FindByName<Entry>(name).Text = text;
+            var login = (LoginView)((NavigationPage)app.MainPage).CurrentPage;
+            login.FindByName<Entry>("userEntry").Text = user;
+            login.FindByName<Entry>("passwordEntry").Text = password;
+            login.FindByName<Button>("loginButton").SendClicked();
         }
 
         /// <summary>
         /// Logs in through the login page and waits for the main page.
         /// </summary>
-        protected static MainPageView LogIn(string user = "ana", string password = "senha123")
+        protected static MainPageView LogIn()
         {
             var app = StartApp();
-            var login = (LoginView)((NavigationPage)app.MainPage).CurrentPage;
-            Type(login, "userEntry", user);
-            Type(login, "passwordEntry", password);
-            login.FindByName<Button>("loginButton").SendClicked();
+            EnterLogin(app, "ana", "senha123");
             WaitFor(() => app.MainPage is MainPageView);
             return (MainPageView)app.MainPage;
         }

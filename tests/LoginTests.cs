@@ -11,10 +11,7 @@ namespace DorsaTia.Tests
         public void WrongPasswordStaysOnLoginPageAndRightOneSavesTheLogin()
         {
             var app = StartApp();
-            var login = (LoginView)((NavigationPage)app.MainPage).CurrentPage;
-            Type(login, "userEntry", "ana");
-            Type(login, "passwordEntry", "errada");
-            login.FindByName<Button>("loginButton").SendClicked();
+            EnterLogin(app, "ana", "errada");
             WaitFor(() => Output.ToString().Contains("[error] Usuário ou senha inválidos."));
             Assert.IsType<NavigationPage>(app.MainPage);
 
@@ -31,10 +28,7 @@ namespace DorsaTia.Tests
         {
             StopServer();
             var app = StartApp();
-            var login = (LoginView)((NavigationPage)app.MainPage).CurrentPage;
-            Type(login, "userEntry", "ana");
-            Type(login, "passwordEntry", "senha123");
-            login.FindByName<Button>("loginButton").SendClicked();
+            EnterLogin(app, "ana", "senha123");
             WaitFor(() => Output.ToString().Contains("[error] Não foi possível conectar ao servidor."));
             Assert.IsType<NavigationPage>(app.MainPage);
         }

@@ -16,6 +16,7 @@ namespace DorsaTia.Tests
         {
             var main = LogIn();
             Assert.Equal(new[] { "Eventos", "Histórico", "Sobre" }, main.Children.Select(c => c.Title));
+            Assert.Equal(3, ((AboutView)main.Children[2]).Children.Count);
             var view = OpenEvent(main, 42);
 
             var events = ((ListView)((ContentPage)EventsTab(main).RootPage).Content).ItemsSource.Cast<EventModel>();
