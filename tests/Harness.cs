@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -21,8 +22,8 @@ namespace DorsaTia.Tests
     /// </summary>
     public abstract class Harness : IDisposable
     {
-        public const string BackendUrl = "http://127.0.0.1:5089";
         static Process _server;
+        static int _port;
         protected static readonly StringBuilder ServerLog = new StringBuilder();
         protected readonly StringWriter Output = new StringWriter();
 
@@ -34,7 +35,7 @@ namespace DorsaTia.Tests
         protected Harness()
         {
             StartServer();
-            Environment.SetEnvironmentVariable("BACKEND_URL", BackendUrl);
+            Environment.SetEnvironmentVariable("BACKEND_URL", "http://127.0.0.1:" + _port);
             Environment.SetEnvironmentVariable("CONNECTIVITY", null);
             NewPersonalFolder();
             Console.SetOut(Output);
@@ -43,6 +44,7 @@ namespace DorsaTia.Tests
 
         public void Dispose()
         {
+            StopServer();
             Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
         }
 
@@ -72,14 +74,18 @@ namespace DorsaTia.Tests
                 root = root.Parent;
             }
             var dll = Path.Combine(root.FullName, "stubs", "Server", "bin", output.Parent.Name, "net10.0", "Server.dll");
-            _server = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {BackendUrl}") { RedirectStandardOutput = true });
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            _port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            _server = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls http://127.0.0.1:{_port}") { RedirectStandardOutput = true });
             _server.OutputDataReceived += (sender, e) => { lock (ServerLog) { ServerLog.AppendLine(e.Data); } };
             _server.BeginOutputReadLine();
             WaitFor(() =>
             {
                 try
                 {
-                    using (new TcpClient("127.0.0.1", 5089))
+                    using (new TcpClient("127.0.0.1", _port))
                     {
                         return true;
                     }

@@ -15,7 +15,6 @@ namespace DorsaTia.Service
     public class RegistrationService : ServiceBase
     {
         private const string GETALL_URI = "https://mobile.registrations.example/geteventregistrations.php";
-        private RestCommunicationService restService;
         public RegistrationService(DataAccessContext dbContext, string appVersion, string authorizationToken) : base(dbContext, appVersion, authorizationToken)
         { }
 
@@ -47,7 +46,7 @@ namespace DorsaTia.Service
                 var req = await IsConnected("http://www.registrations.example");
                 if (req)
                 {
-                    restService = new RestCommunicationService(GETALL_URI);
+                    var restService = new RestCommunicationService(GETALL_URI);
                     var parameters = new List<Parameter>() {
                         new Parameter() {Name ="eventid", Value = eventId, Type = ParameterType.GetOrPost},
                         new Parameter() {Name ="token", Value = token, Type = ParameterType.GetOrPost },
@@ -95,7 +94,7 @@ namespace DorsaTia.Service
                 var req = await IsConnected("http://www.registrations.example");
                 if (req)
                 {
-                    restService = new RestCommunicationService(GETALL_URI);
+                    var restService = new RestCommunicationService(GETALL_URI);
                     var parameters = new List<Parameter>() {
                         new Parameter() {Name ="eventid", Value = eventId, Type = ParameterType.GetOrPost},
                         new Parameter() {Name ="token", Value = token, Type = ParameterType.GetOrPost },
@@ -153,7 +152,7 @@ namespace DorsaTia.Service
                 {
                     // Check-in changes go to a separate endpoint from the download, selected by
                     // the "action" value.
-                    restService = new RestCommunicationService("https://mobile.registrations.example/post.php");
+                    var restService = new RestCommunicationService("https://mobile.registrations.example/post.php");
                     var serializer = new JsonSerializer();
                     // The whole change list is sent as one JSON array in the "data" query
                     // parameter, so a large list makes a long URL.
