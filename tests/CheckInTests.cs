@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using DorsaTia.Model;
 using DorsaTia.Service;
+using DorsaTia.Util;
 using DorsaTia.View;
 using DorsaTia.View.CustomControl;
 using DorsaTia.ViewModel;
@@ -56,6 +57,7 @@ namespace DorsaTia.Tests
             view.FindByName<Picker>("checkinTypePicker").SelectedIndex = 1;
             var activityPicker = view.FindByName<Picker>("activityPicker");
             Assert.True(activityPicker.IsVisible);
+            Assert.Equal(421, ((EventActivityModel)activityPicker.SelectedItem).id);
             activityPicker.SelectedItem = activityPicker.ItemsSource.Cast<EventActivityModel>().Single(a => a.id == 421);
             CheckIn(view, "0004201002CD34");
             Assert.Equal("Não liberado para esta atividade.", Message(view));
@@ -79,6 +81,22 @@ namespace DorsaTia.Tests
             CheckIn(view, "0004201001AB12");
             Assert.Equal("Checkin realizado com sucesso.", Message(view));
             Assert.False(History().Single().synchronized);
+        }
+
+        [Fact]
+        public void LoginRefusedByTheServerWhileCheckingInIsShownAsAnError()
+        {
+            OpenEvent(LogIn(), 42);
+            App.Current.Properties["UserToken"] = new Authentication().GetAccessToken("ana", "senha-antiga");
+            App.Current.AppConfiguration = new AppConfiguration { WorkOffline = true };
+            App.Current.SendSleep();
+            var main = (MainPageView)StartApp().MainPage;
+
+            var view = OpenEvent(main, 42);
+            App.Current.AppConfiguration = new AppConfiguration();
+            CheckIn(view, "0004201001AB12");
+            Assert.Equal("Acesso não autorizado.", Message(view));
+            Assert.False(((CheckInViewModel)view.BindingContext).IsSelectingParticipant);
         }
 
         [Fact]

@@ -45,7 +45,10 @@ namespace DorsaTia.Tests
             Assert.True(await service.RefreshLocalTable(42, "tok-evento-42", start, CancellationToken.None));
             Assert.Empty(await service.GetAll(42, "tok-evento-42"));
 
-            service.SyncRegistration(new List<ChangedRegistrationCheckinModel> { new ChangedRegistrationCheckinModel { id = 1002, participation = true } });
+            var changes = new List<ChangedRegistrationCheckinModel> { new ChangedRegistrationCheckinModel { id = 1002, participation = true } };
+            var refused = new RegistrationService(_db, "1.0", new Authentication().GetAccessToken("ana", "errada"));
+            Assert.Equal("Acesso não autorizado.", (await Assert.ThrowsAsync<Exception>(() => refused.SyncRegistration(changes))).Message);
+            await service.SyncRegistration(changes);
             await Task.Run(() => WaitFor(() => service.RefreshLocalTable(42, "tok-evento-42", start, CancellationToken.None).Result
                 && service.GetAll(42, "tok-evento-42").Result.Count == 1));
             var changed = (await service.GetAll(42, "tok-evento-42")).Single();

@@ -13,8 +13,8 @@ namespace DorsaTia.Service
     public class EventService : ServiceBase
     {
 
-        private const string GETALL_URI = "http://mobile.appserver.example/getevents.php";
-        private const string GET_DETAIL_URI = "http://mobile.appserver.example/geteventdetails.php";
+        private const string GETALL_URI = "https://mobile.appserver.example/getevents.php";
+        private const string GET_DETAIL_URI = "https://mobile.appserver.example/geteventdetails.php";
 
         public EventService(DataAccessContext dbContext, string appVersion, string authorizationToken) : base(dbContext, appVersion, authorizationToken) { }
 

@@ -73,12 +73,12 @@ namespace DorsaTia.Service
             }
         }
 
-        public bool SaveParticipationHistory(List<EventParticipationHistoryModel> eventParticipationHistoryList)
+        public async Task<bool> SaveParticipationHistory(List<EventParticipationHistoryModel> eventParticipationHistoryList)
         {
             try
             {
                 var repository = new Repository<EventParticipationHistoryModel>(DBContext);
-                repository.InsertOrReplaceAllWithChildren(eventParticipationHistoryList);
+                await repository.InsertOrReplaceAllWithChildren(eventParticipationHistoryList);
                 return true;
             }
             catch (Exception)

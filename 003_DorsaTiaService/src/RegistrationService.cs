@@ -141,7 +141,7 @@ namespace DorsaTia.Service
             }
         }
 
-        public async void SyncRegistration(List<ChangedRegistrationCheckinModel> registrationList)
+        public async Task SyncRegistration(List<ChangedRegistrationCheckinModel> registrationList)
         {
             try
             {

@@ -11,7 +11,7 @@ namespace DorsaTia.Service
 {
     public class StatementService : ServiceBase
     {
-        const string GETALL_URI = "http://mobile.app-backend.example/geteventstatement.php";
+        const string GETALL_URI = "https://mobile.app-backend.example/geteventstatement.php";
 
         public StatementService(DataAccessContext dbContext, string appVersion, string authorizationToken) : 
             base(dbContext, appVersion, authorizationToken)

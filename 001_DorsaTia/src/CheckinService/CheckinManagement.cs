@@ -55,9 +55,9 @@ namespace DorsaTia.CheckinService
 					// synchronized = true.
 					participantHistoryList = participantHistoryList.Where(p => { p.synchronized = true; return true; }).Distinct().ToList();
 
-					result = participantHistoryService.SaveParticipationHistory(participantHistoryList);
+					result = await participantHistoryService.SaveParticipationHistory(participantHistoryList);
 				}
-				else
+				else if (syncResult != null)
 				{
 					throw new Exception(syncResult.message);
 				}

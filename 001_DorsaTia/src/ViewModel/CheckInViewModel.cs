@@ -243,21 +243,30 @@ namespace DorsaTia.ViewModel
 
             FillRegistrationList();
 
-            var eventService = new EventService(App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
-            var eventModel = await eventService.Get(_eventModel.id, _eventModel.token);
-
-            if (eventModel.activities != null)
+            try
             {
-                // Only activities flagged extra (null counts as false) are offered for selection.
-                AvailableActivities = new ObservableCollection<EventActivityModel>(eventModel.activities.Where(x => x.extra.GetValueOrDefault()));
-                SelectedActivity = eventModel.activities.FirstOrDefault();
+                var eventService = new EventService(App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
+                var eventModel = await eventService.Get(_eventModel.id, _eventModel.token);
+
+                if (eventModel.activities != null)
+                {
+                    // Only activities flagged extra (null counts as false) are offered for selection.
+                    AvailableActivities = new ObservableCollection<EventActivityModel>(eventModel.activities.Where(x => x.extra.GetValueOrDefault()));
+                    SelectedActivity = AvailableActivities.FirstOrDefault();
+                }
+
+                SegmentedActivityVisible = eventModel.activities != null && eventModel.activities.Any(x => x.extra.GetValueOrDefault());
+                // The segmented control gets 40 when there are extra activities and 1 otherwise.
+                SegmentedActivityHeight = SegmentedActivityVisible ? 40 : 1;
+
+                UserDialogs.Instance.HideLoading();
             }
-
-            SegmentedActivityVisible = eventModel.activities != null && eventModel.activities.Any(x => x.extra.GetValueOrDefault());
-            // The segmented control gets 40 when there are extra activities and 1 otherwise.
-            SegmentedActivityHeight = SegmentedActivityVisible ? 40 : 1;
-
-            UserDialogs.Instance.HideLoading();
+            catch (Exception)
+            {
+                // The event could not be read from the local table.
+                UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.ShowError("Não foi possível carregar o evento.", 4000);
+            }
         }
 
         async void FillRegistrationList()
@@ -372,7 +381,16 @@ namespace DorsaTia.ViewModel
 
             var checkinManagement = new CheckinManagement();
             // Validation receives CheckinParticipant, which is null when no registration matched.
-            Tuple<bool, string> validation = await checkinManagement.Validate(CheckinParticipant, _eventModel, selectedActivity);
+            // A failure while validating (the refresh refused or lost) is shown as its message.
+            Tuple<bool, string> validation;
+            try
+            {
+                validation = await checkinManagement.Validate(CheckinParticipant, _eventModel, selectedActivity);
+            }
+            catch (Exception e)
+            {
+                validation = new Tuple<bool, string>(false, e.Message);
+            }
 
             if (validation.Item1)
             {
