@@ -37,8 +37,7 @@ namespace DorsaTia.Model
         /// </summary>
         public int? registration_confirmed_count2 {
             get {
-                int? rt = this.registration_confirmed_count * 1000;
-                return rt;
+                return this.registration_confirmed_count * 1000;
             }
         }
 
@@ -92,11 +91,9 @@ namespace DorsaTia.Model
         public int AvailableTickets {
             get
             {
-                int availableToSale = (max_registrations.GetValueOrDefault() > registration_confirmed_count.GetValueOrDefault())
+                return (max_registrations.GetValueOrDefault() > registration_confirmed_count.GetValueOrDefault())
                                             ? (max_registrations.GetValueOrDefault() - registration_confirmed_count.GetValueOrDefault()) 
                                             : 0;
-
-                return availableToSale;
             }
         }
 

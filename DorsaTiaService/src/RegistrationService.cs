@@ -43,8 +43,7 @@ namespace DorsaTia.Service
             {
                 // When offline this returns false and leaves the local table unchanged; callers
                 // must treat false as "not refreshed", not as an error.
-                var req = await IsConnected("http://www.registrations.example");
-                if (req)
+                if (await IsConnected("http://www.registrations.example"))
                 {
                     var restService = new RestCommunicationService(GETALL_URI);
                     var parameters = new List<Parameter>() {
@@ -91,8 +90,7 @@ namespace DorsaTia.Service
         {
             try
             {
-                var req = await IsConnected("http://www.registrations.example");
-                if (req)
+                if (await IsConnected("http://www.registrations.example"))
                 {
                     var restService = new RestCommunicationService(GETALL_URI);
                     var parameters = new List<Parameter>() {
@@ -145,10 +143,9 @@ namespace DorsaTia.Service
         {
             try
             {
-                var req = await IsConnected("http://www.registrations.example");
                 // When offline nothing is sent, and the changes are neither queued nor reported
                 // back.
-                if (req)
+                if (await IsConnected("http://www.registrations.example"))
                 {
                     // Check-in changes go to a separate endpoint from the download, selected by
                     // the "action" value.

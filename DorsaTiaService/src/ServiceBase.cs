@@ -59,9 +59,7 @@ namespace DorsaTia.Service
         /// </summary>
         public async Task<bool> IsConnected(string uri)
         {
-            var cc = CrossConnectivity.Current;
-
-            if (cc.IsConnected)
+            if (CrossConnectivity.Current.IsConnected)
             {
                 return await CrossConnectivity.Current.IsRemoteReachable(uri, 80, 5000);
             }

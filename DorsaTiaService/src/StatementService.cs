@@ -22,15 +22,13 @@ namespace DorsaTia.Service
         public async Task<List<EventStatementDetailModel>> GetAllDetail(int eventId, string token)
         {
             var eventstatement = new Repository<EventStatementDetailModel>(DBContext);
-            var item = await eventstatement.GetWithChildren(x => x.event_id == eventId);
-            return item;
+            return await eventstatement.GetWithChildren(x => x.event_id == eventId);
         }
 
         public async Task<List<EventStatementSummaryModel>> GetAllSummary(int eventId, string token)
         {
             var eventstatement = new Repository<EventStatementSummaryModel>(DBContext);
-            var item = await eventstatement.GetWithChildren(x => x.eventi_id == eventId);
-            return item;
+            return await eventstatement.GetWithChildren(x => x.eventi_id == eventId);
         }
 
         public async Task<bool> RefreshStatementLocalTable(int eventid, string token)

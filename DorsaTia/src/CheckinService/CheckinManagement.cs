@@ -34,7 +34,7 @@ namespace DorsaTia.CheckinService
 			// method returns false without touching local data.
 			if (Connectivity.IsServiceAvailable() && !App.Current.AppConfiguration.WorkOffline)
 			{					
-				var participantHistoryService = new ParticipationHistoryService((DataAccessContext)App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
+				var participantHistoryService = new ParticipationHistoryService(App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
 
 				var participantHistoryList = await participantHistoryService.GetPendingParticipantHistory();
 
@@ -76,23 +76,19 @@ namespace DorsaTia.CheckinService
 		/// </summary>
 		public async Task<Tuple<bool,string>> Validate(EventRegistrationModel participant, EventModel eventModel, EventActivityModel selectedActivity)
 		{
-			Tuple<bool,string> result;
-
 			try
 			{
-				var registrationService = new RegistrationService((DataAccessContext)App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
+				var registrationService = new RegistrationService(App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
 
 				if (participant == null)
 				{
-					result = new Tuple<bool,string>(false, "Não encontrado.");
-					return result;
+					return new Tuple<bool,string>(false, "Não encontrado.");
 				}
 				else
 				{
 					if (!participant.IsConfirmed)
 					{
-						result = new Tuple<bool,string>(false, participant.StatusDescription);
-						return result;
+						return new Tuple<bool,string>(false, participant.StatusDescription);
 					}
 				}
 
@@ -102,7 +98,7 @@ namespace DorsaTia.CheckinService
 					// The local copy of this registration is refreshed before checking activities,
 					// and the checks below read its refreshed activities, so they see server state.
 					if (await registrationService.RefreshSingleRegistrationLocalTable(eventModel.id, eventModel.token, participant.id))
-						participant.activities = (await new Repository<EventRegistrationModel>((DataAccessContext)App.Current.DataContext).FindWithChildren(participant.id)).activities;
+						participant.activities = (await new Repository<EventRegistrationModel>(App.Current.DataContext).FindWithChildren(participant.id)).activities;
 				}
 
 				// With no selected activity the participant's main activity is used; a participant
@@ -110,7 +106,7 @@ namespace DorsaTia.CheckinService
 				var participantRegistrationActivity = participant.activities != null ? participant.activities.FirstOrDefault(x =>
 					(selectedActivity != null && x.id == selectedActivity.id) || (selectedActivity == null && x.id == participant.main_activity_id)) : null;
 
-				var participantHistoryService = new ParticipationHistoryService((DataAccessContext)App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
+				var participantHistoryService = new ParticipationHistoryService(App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
 				var participantParticipationHistoryList = new List<EventParticipationHistoryModel>();
 
 				if (participantRegistrationActivity != null)
@@ -123,18 +119,15 @@ namespace DorsaTia.CheckinService
 					if ((participantRegistrationActivity.participation != null && participantRegistrationActivity.participation.Value) ||
 						participantParticipationHistoryList != null && participantParticipationHistoryList.Any(p => p.participation))
 					{
-						result = new Tuple<bool,string>(true, "Já registrado.");
-						return result;
+						return new Tuple<bool,string>(true, "Já registrado.");
 					}
 				}
 				else
 				{
-					result = new Tuple<bool,string>(false, "Não liberado para esta atividade.");
-					return result;
+					return new Tuple<bool,string>(false, "Não liberado para esta atividade.");
 				}
 					
-				result = new Tuple<bool,string>(true, null);
-				return result;
+				return new Tuple<bool,string>(true, null);
 			}
 			catch (Exception e)
 			{
@@ -153,10 +146,7 @@ namespace DorsaTia.CheckinService
 		{
 			try
 			{							
-				EventRegistrationActivityModel participantRegistrationActivity;
-				participantRegistrationActivity = null;
-
-				participantRegistrationActivity = participant.activities.FirstOrDefault(x =>
+				var participantRegistrationActivity = participant.activities.FirstOrDefault(x =>
 					(selectedActivity != null && x.id == selectedActivity.id) || (selectedActivity == null && x.id == participant.main_activity_id));
 
 				participantRegistrationActivity.participation = participation;
@@ -170,7 +160,7 @@ namespace DorsaTia.CheckinService
 						synchronized = false
 					};
 
-				var participantHistoryService = new ParticipationHistoryService((DataAccessContext)App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
+				var participantHistoryService = new ParticipationHistoryService(App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
 				var participantSync = await participantHistoryService.SaveParticipationHistory(participantParticipationHistory);
 
 				// The registration row is also saved only for the main activity, and only if the
@@ -178,7 +168,7 @@ namespace DorsaTia.CheckinService
 				if (participant.main_activity_id == participantRegistrationActivity.id)
 				{
 					//Atualiza no banco de dados
-					var registrationService = new RegistrationService((DataAccessContext)App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
+					var registrationService = new RegistrationService(App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
 
 					participant.participation = participation;
 
@@ -218,13 +208,9 @@ namespace DorsaTia.CheckinService
 		/// <param name="participation">Participation.</param>
 		public async Task<bool> ConfirmCheckin(EventRegistrationModel checkinParticipant, EventActivityModel selectedActivity, bool participation)
 		{
-			bool result;
-
 			try
 			{
-				result = await this.Save(checkinParticipant, selectedActivity, participation);
-
-				return result;
+				return await this.Save(checkinParticipant, selectedActivity, participation);
 			}
 			catch (Exception e)
 			{

@@ -357,7 +357,7 @@ namespace DorsaTia.ViewModel
             // selected.
             var selectedActivity = SelectIndex == 0 ? null : SelectedActivity;
 
-            if (participant != null && participant != null)
+            if (participant != null)
             {
                 CheckinParticipant = participant;
                 IsParticiantSelected = true;

@@ -77,7 +77,7 @@ namespace DorsaTia.ViewModel
 
         public async Task Initialize()
         {
-            var service = new ParticipationHistoryService((MobileFramework.DataAccess.DataAccessContext)App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
+            var service = new ParticipationHistoryService(App.Current.DataContext, App.Current.AppVersion, App.Current.AuthorizationToken);
 
             // Assigning a new collection raises PropertyChanged, so the bound list picks up the
             // reloaded items.
